@@ -75,7 +75,7 @@ namespace Admin.Tests
             JSInterop.Invocations["Swal.fire"].Select(i => (string)i.Arguments[0].GetType().GetProperty("title").GetValue(i.Arguments[0])).ToArray();
 
         [Fact]
-        public void J1_Open_ShowsOfferedVariantsUnderTheirDishName()
+        public void Open_ShowsOfferedVariantsUnderTheirDishName()
         {
             var cut = RenderSelect();
 
@@ -91,7 +91,7 @@ namespace Admin.Tests
         }
 
         [Fact]
-        public void J2_FilterAndSearch_NarrowTheList()
+        public void FilterAndSearch_NarrowTheList()
         {
             var cut = RenderSelect();
 
@@ -109,7 +109,7 @@ namespace Admin.Tests
         }
 
         [Fact]
-        public void J3_PlusAndMinus_ChangeQuantityAndLineTotal()
+        public void PlusAndMinus_ChangeQuantityAndLineTotal()
         {
             var cut = RenderSelect();
 
@@ -125,7 +125,7 @@ namespace Admin.Tests
         }
 
         [Fact]
-        public void J4_Add_HandsVariantWithQuantityThenCloses()
+        public void Add_HandsVariantWithQuantityThenCloses()
         {
             var cut = RenderSelect();
 
@@ -138,7 +138,7 @@ namespace Admin.Tests
         }
 
         [Fact]
-        public void J5_Close_ClosesWithoutAdding()
+        public void Close_ClosesWithoutAdding()
         {
             var cut = RenderSelect();
 
